@@ -1,0 +1,106 @@
+using UnityEngine;
+
+public class GameController : Singleton<GameController>
+{
+
+	BarMove[] easyBarsList, normalBarsList;
+	float distance;
+	int hardLevel = 1;
+
+	public float distanceCheck = 1f;
+	public Transform checkPoint;
+
+	[Space]
+	public float distanceFactor = 1f;
+
+	public GameObject easyBars;
+
+	public GameObject normalBars;
+
+	GameController ()
+	{
+	}
+
+	public int HardLevel {
+		get {
+			return hardLevel;
+		}
+	}
+
+	public bool GameOver { get; set; }
+
+	void Start ()
+	{
+		// The banner must load before it is shown, since showBannerAd uses the view created here.
+		NSAPI.instance.loadBannerAd (NSAPI_AdSize.smart_banner, NSAPI_AdPosition.bottom);
+		NSAPI.instance.showBannerAd ();
+		NSAPI.instance.loadInterstitialAd ();
+		NSAPI.instance.loadRewardedVideoAd ();
+		NSAPI.instance.loadRecommendGames ();
+		
+		// The game starts paused; something else has to set timeScale back before anything moves.
+		Time.timeScale = 0;		
+		NSAPI.instance.sendStat("start_game");
+		// Passing true also collects inactive bars, which the pool needs because most start
+		// inactive.
+		easyBarsList = easyBars.GetComponentsInChildren<BarMove> (true);
+		normalBarsList = normalBars.GetComponentsInChildren<BarMove> (true);
+
+		Vector2 minScreenBounds = Camera.main.ScreenToWorldPoint (Vector3.zero);
+		// The checkpoint sits at the right screen edge; x of the bottom-left world point, negated.
+		checkPoint.localPosition = new Vector3 (-minScreenBounds.x, checkPoint.localPosition.y, 0);
+	}
+
+	void Update ()
+	{
+		if (!GameOver) {
+			distance += Time.deltaTime * distanceFactor;
+			UIManager.Instance.UpdateDistance (Mathf.Round (distance));
+
+			if (distance >= 100 && distance < 150) {
+				hardLevel = 2;
+			} else if (distance >= 150 && distance < 200) {
+				hardLevel = 3;
+				// This runs every frame while distance is 150 to 200, so the factor grows each
+				// frame in that band rather than once.
+				distanceFactor += 1;
+			} else if (distance >= 200) {
+				hardLevel = 4;
+			}
+		}
+	}
+
+	public void SpawnBar ()
+	{
+		//SPAWN BARRIER
+
+		BarMove[] barArray = null;
+
+		// Level 1 uses easy bars, every later level uses normal bars.
+		if(hardLevel == 1)
+			barArray = easyBarsList;
+		else if(hardLevel >= 2)
+			barArray = normalBarsList;
+
+		int idBGHardTemp = 0;
+
+		//generate random bar that isn't currently active
+		idBGHardTemp = Random.Range (0, barArray.Length - 1);
+
+		// If the pick is busy, try one neighbour; if that is busy too, nothing spawns this time.
+		if (barArray [idBGHardTemp].gameObject.activeInHierarchy) {
+			if (idBGHardTemp + 1 == barArray.Length) {
+				if (barArray [idBGHardTemp - 1].gameObject.activeInHierarchy)
+					return;
+				barArray [idBGHardTemp - 1].gameObject.SetActive (true);
+
+			} else {
+				if (barArray [idBGHardTemp + 1].gameObject.activeInHierarchy)
+					return;
+				barArray [idBGHardTemp + 1].gameObject.SetActive (true);
+			}
+		} else {
+			barArray [idBGHardTemp].gameObject.SetActive (true);
+		}
+	}
+}
