@@ -1,0 +1,19 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The game scene's HUD.
+/// </summary>
+public class UIManager : Singleton<UIManager>
+{
+	public Text distanceText;
+
+	UIManager ()
+	{
+	}
+
+	public void UpdateDistance (float distance)
+	{
+		distanceText.text = distance.ToString ();
+	}
+}
