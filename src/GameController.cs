@@ -38,7 +38,7 @@ public class GameController : Singleton<GameController>
 		NSAPI.instance.loadRewardedVideoAd ();
 		NSAPI.instance.loadRecommendGames ();
 		
-		// The game starts paused; something else has to set timeScale back before anything moves.
+		// The game starts paused until the play button (UIManager.PlayBtn_Onclick) sets timeScale back.
 		Time.timeScale = 0;		
 		NSAPI.instance.sendStat("start_game");
 		// Passing true also collects inactive bars, which the pool needs because most start
@@ -85,7 +85,7 @@ public class GameController : Singleton<GameController>
 		int idBGHardTemp = 0;
 
 		//generate random bar that isn't currently active
-		idBGHardTemp = Random.Range (0, barArray.Length - 1);
+		idBGHardTemp = Random.Range (0, barArray.Length);
 
 		// If the pick is busy, try one neighbour; if that is busy too, nothing spawns this time.
 		if (barArray [idBGHardTemp].gameObject.activeInHierarchy) {

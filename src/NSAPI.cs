@@ -98,6 +98,9 @@ public class NSAPI : MonoBehaviour
 		// not the one other scripts call.
 		if (instance == null) {
 			instance = this;
+			// Counts launches; the rate-us prompt waits for a few.
+			PlayerPrefs.SetInt ("alive_count", PlayerPrefs.GetInt ("alive_count", 0) + 1);
+			PlayerPrefs.Save ();
 		}
 		GameObject.DontDestroyOnLoad (gameObject);
 

@@ -16,4 +16,10 @@ public class UIManager : Singleton<UIManager>
 	{
 		distanceText.text = distance.ToString ();
 	}
+
+	public void PlayBtn_Onclick ()
+	{
+		// GameController.Start pauses the game; the play button lets time run again.
+		Time.timeScale = 1;
+	}
 }
