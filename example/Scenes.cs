@@ -35,7 +35,7 @@ public static class Scenes
 		Make ("Main Camera").AddComponent<Camera> ();
 
 		GameController game = Make ("GameController").AddComponent<GameController> ();
-		game.distanceCheck = 5;
+		game.distanceCheck = 9;
 		game.checkPoint = Make ("CheckPoint").transform;
 		game.easyBars = Bars ("EasyBar");
 		game.normalBars = Bars ("NormalBar");
@@ -44,7 +44,7 @@ public static class Scenes
 
 		GameObject background = Make ("Background");
 		for (int i = 1; i <= 3; i++) {
-			WithSprite (Make ("Background" + i, background, 10 * i - 15), 10).AddComponent<BackgroundMove> ();
+			WithSprite (Make ("Background" + i, background, 8 * i - 16), 8).AddComponent<BackgroundMove> ();
 		}
 		WithSprite (Make ("Cloud1", null, -4, 3), 2).AddComponent<CloudMove> ().speed = 0.5f;
 		WithSprite (Make ("Cloud2", null, 5, 2), 2).AddComponent<CloudMove> ().speed = 0.5f;
@@ -57,7 +57,7 @@ public static class Scenes
 	static GameObject Bars (string name)
 	{
 		GameObject pool = Make (name + "s");
-		for (int i = 1; i <= 8; i++) {
+		for (int i = 1; i <= 4; i++) {
 			GameObject bar = WithSprite (Make (name + i, pool, 0, i % 3 - 1), 1);
 			BarMove move = bar.AddComponent<BarMove> ();
 			move.speed = 3;
