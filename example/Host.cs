@@ -38,8 +38,8 @@ public static class Host
 		KeyCode key;
 		float seconds;
 		switch (words.FirstOrDefault ()) {
-		case "click" when words.Length == 3 || words.Length == 4:
-			return Click (words [1], words [2], words.ElementAtOrDefault (3));
+		case "click" when words.Length >= 3:
+			return Click (words [1], words [2], words.Length > 3 ? string.Join (" ", words.Skip (3)) : null);
 		case "key" when words.Length == 2 && Enum.TryParse (words [1], out key):
 			StubEngine.ReleaseKey (key);
 			return null;
@@ -60,19 +60,19 @@ public static class Host
 		if (target == null) {
 			return "No active object named " + objectName;
 		}
-		foreach (MonoBehaviour script in target.GetComponents<MonoBehaviour> ()) {
-			MethodInfo method = script.GetType ().GetMethod (methodName);
-			if (method == null || method.GetParameters ().Length != (arg == null ? 0 : 1)) {
-				continue;
-			}
-			try {
+		try {
+			foreach (MonoBehaviour script in target.GetComponents<MonoBehaviour> ()) {
+				MethodInfo method = script.GetType ().GetMethod (methodName);
+				if (method == null || method.GetParameters ().Length != (arg == null ? 0 : 1)) {
+					continue;
+				}
 				object[] args = arg == null ? null : new[] { Convert.ChangeType (arg, method.GetParameters () [0].ParameterType) };
 				method.Invoke (script, BindingFlags.DoNotWrapExceptions, null, args, null);
-			} catch (Exception e) {
-				return methodName + " failed: " + e.Message;
+				StubEngine.Frame (0);
+				return null;
 			}
-			StubEngine.Frame (0);
-			return null;
+		} catch (Exception e) {
+			return methodName + " failed: " + e.Message;
 		}
 		return "No method " + methodName + (arg == null ? " without" : " with one") + " argument on " + objectName;
 	}
