@@ -13,6 +13,8 @@ using Xunit;
 public class JobTests
 {
 	const float frame = 1f / 60;
+	// The example camera's right edge: orthographic size 5 at 1280 by 720 pixels.
+	const float rightEdge = 5 * 1280f / 720;
 
 	public JobTests ()
 	{
@@ -97,7 +99,7 @@ public class JobTests
 		Assert.Contains ("Event: start_game", output);
 		Assert.True (Api.isIntersititalAdReady () && Api.isRewardedVideoAdReady () && Api.isRecommendGameReady ());
 		Assert.Equal (0, Time.timeScale);
-		Assert.Equal (5 * 1280f / 720, X ("CheckPoint"), 3);
+		Assert.Equal (rightEdge, X ("CheckPoint"), 3);
 	}
 
 	[Fact]
@@ -211,7 +213,7 @@ public class JobTests
 		Assert.Equal (11, X ("Background1"), 3);
 		Assert.Equal (8, X ("Background1") - X ("Background3"), 3);
 		Host.Run (6.9f);
-		Assert.Equal (5 * 1280f / 720 + 1 - 0.5f * 7 * frame, X ("Cloud1"), 3);
+		Assert.Equal (rightEdge + 1 - 0.5f * 7 * frame, X ("Cloud1"), 3);
 	}
 
 	// NSAPI
