@@ -94,13 +94,16 @@ public class NSAPI : MonoBehaviour
 
 	void Awake ()
 	{
-		// Only the first instance claims the static slot; a later copy is still kept alive but is
-		// not the one other scripts call.
+		// Only the first instance claims the static slot; a later copy, from the scene loaded
+		// again, is destroyed.
 		if (instance == null) {
 			instance = this;
 			// Counts launches; the rate-us prompt waits for a few.
 			PlayerPrefs.SetInt ("alive_count", PlayerPrefs.GetInt ("alive_count", 0) + 1);
 			PlayerPrefs.Save ();
+		} else if (instance != this) {
+			Destroy (gameObject);
+			return;
 		}
 		GameObject.DontDestroyOnLoad (gameObject);
 

@@ -19,6 +19,12 @@ namespace UnityEngine
 			((GameObject)target).kept = true;
 		}
 
+		/// <summary>Drops the object with its children at once; Unity waits for the end of the frame.</summary>
+		public static void Destroy (Object target)
+		{
+			StubEngine.Destroy ((GameObject)target);
+		}
+
 		// As in Unity, a destroyed object is equal to null.
 		public static bool operator == (Object a, Object b)
 		{
@@ -468,6 +474,16 @@ namespace UnityEngine
 		static GameObject Root (GameObject o)
 		{
 			return o.transform.parent == null ? o : Root (o.transform.parent.gameObject);
+		}
+
+		internal static void Destroy (GameObject target)
+		{
+			Drop (o => Within (o, target));
+		}
+
+		static bool Within (GameObject o, GameObject target)
+		{
+			return (object)o == target || o.transform.parent != null && Within (o.transform.parent.gameObject, target);
 		}
 
 		static void Drop (Func<GameObject, bool> dropped)

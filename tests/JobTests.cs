@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 // The engine stand-in keeps static state, so the tests run one at a time.
@@ -87,6 +88,10 @@ public class JobTests
 		Assert.False (Active ("Title"));
 		Assert.True (Active ("GameController"));
 		Assert.Same (api, GameObject.Find ("NSAPI").GetComponent<NSAPI> ());
+		// The title loaded again brings its own NSAPI, which gives way: the back key is handled once.
+		SceneManager.LoadScene ("Title");
+		StubEngine.ReleaseKey (KeyCode.Escape);
+		Assert.Equal ("onBackKey\nEvent: showRecommend\nCross-promotion shown at Home Screen\n", Output (() => Host.Run (frame)));
 	}
 
 	// Game scene
