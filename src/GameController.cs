@@ -60,10 +60,10 @@ public class GameController : Singleton<GameController>
 			if (distance >= 100 && distance < 150) {
 				hardLevel = 2;
 			} else if (distance >= 150 && distance < 200) {
+				// The factor grows once, on entering level 3.
+				if (hardLevel < 3)
+					distanceFactor += 1;
 				hardLevel = 3;
-				// This runs every frame while distance is 150 to 200, so the factor grows each
-				// frame in that band rather than once.
-				distanceFactor += 1;
 			} else if (distance >= 200) {
 				hardLevel = 4;
 			}

@@ -139,7 +139,7 @@ public class JobTests
 			if (game.HardLevel != level) {
 				firstAtLevel [game.HardLevel] = int.Parse (GameObject.Find ("Distance").GetComponent<UnityEngine.UI.Text> ().text);
 			}
-			Assert.Equal (game.HardLevel == 3 ? factor + 1 : factor, game.distanceFactor);
+			Assert.Equal (level < 3 && game.HardLevel == 3 ? factor + 1 : factor, game.distanceFactor);
 		}
 		Assert.Equal (100, firstAtLevel [2]);
 		Assert.Equal (150, firstAtLevel [3]);
