@@ -166,8 +166,10 @@ public class NSAPI : MonoBehaviour
 
 		}
 
-		// Each call builds a new banner and overwrites the field, so call this once per scene
-		// unless the old view is handled first.
+		// Each call builds a new banner; the one loaded before is destroyed first.
+		if (bannerView != null) {
+			bannerView.Destroy ();
+		}
 		bannerView = new BannerView (adUnitId, adSize, adPosition);
 		bannerView.OnAdLoaded += HandleBannerOnAdLoaded;
 		bannerView.OnAdClosed += HandleBannerOnAdClosed;
@@ -240,7 +242,10 @@ public class NSAPI : MonoBehaviour
 	{
 		string adUnitId;
 		adUnitId = admob_android_interstitial_adunit_id;
-		// A new interstitial object is created per load; the old one is dropped after it closes.
+		// A new interstitial object is created per load; the one loaded before is destroyed first.
+		if (interstitial != null) {
+			interstitial.Destroy ();
+		}
 		interstitial = new InterstitialAd (adUnitId);
 		interstitial.OnAdLoaded += HandleInterstitialOnAdLoaded;
 		interstitial.OnAdClosed += HandleInterstitialOnAdClosed;

@@ -1,6 +1,6 @@
 // Stand-in for the mobile ads plug-in: no ad network is reached. An ad loads when it has an ad unit
 // id and fails with a message when the id is empty; showing a loaded full-screen ad opens and closes
-// it at once, and the banner prints a line when shown or hidden.
+// it at once, the banner prints a line when shown or hidden, and a destroyed ad prints a line.
 using System;
 using System.Collections.Generic;
 
@@ -93,6 +93,12 @@ namespace GoogleMobileAds.Api
 
 		protected virtual void Play ()
 		{
+		}
+
+		public void Destroy ()
+		{
+			loaded = false;
+			Console.WriteLine (GetType ().Name + " destroyed");
 		}
 	}
 

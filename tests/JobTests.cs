@@ -248,6 +248,8 @@ public class JobTests
 		Api.HandleBannerOnAdClosed (null, EventArgs.Empty);
 		Api.HandleBannerOnAdLeavingApplication (null, EventArgs.Empty);
 		Assert.Equal (17, events);
+		// Loading again destroys the banner loaded before.
+		Assert.Equal ("BannerView destroyed\nHandleBannerOnLoaded\n", Output (() => Api.loadBannerAd (NSAPI_AdSize.banner, NSAPI_AdPosition.top)));
 		Api.admob_android_banner_adunit_id = "";
 		Api.loadBannerAd (NSAPI_AdSize.banner, NSAPI_AdPosition.top);
 		Assert.Equal ("No ad unit id", failed);
@@ -267,7 +269,7 @@ public class JobTests
 		Api.interstitial_to_recommend_ratio = int.MaxValue;
 		Api.loadRecommendGames ();
 		PlayerPrefs.SetInt ("last_show_recommend_time", 0);
-		Assert.Contains ("HandleInterstitialOnAdOpending\nHandleInterstitialOnAdClosed\nHandleInterstitialOnLoaded", Output (Api.showInterstitialAd));
+		Assert.Contains ("HandleInterstitialOnAdOpending\nHandleInterstitialOnAdClosed\nInterstitialAd destroyed\nHandleInterstitialOnLoaded", Output (Api.showInterstitialAd));
 		Assert.Equal (1, closed);
 
 		Api.admob_android_interstitial_adunit_id = "";
