@@ -87,10 +87,11 @@ public class GameController : Singleton<GameController>
 		//generate random bar that isn't currently active
 		idBGHardTemp = Random.Range (0, barArray.Length);
 
-		// If the pick is busy, try one neighbour; if that is busy too, nothing spawns this time.
+		// If the pick is busy, try one neighbour; if that is busy too, or a pool of one has none,
+		// nothing spawns this time.
 		if (barArray [idBGHardTemp].gameObject.activeInHierarchy) {
 			if (idBGHardTemp + 1 == barArray.Length) {
-				if (barArray [idBGHardTemp - 1].gameObject.activeInHierarchy)
+				if (idBGHardTemp == 0 || barArray [idBGHardTemp - 1].gameObject.activeInHierarchy)
 					return;
 				barArray [idBGHardTemp - 1].gameObject.SetActive (true);
 
