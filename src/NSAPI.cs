@@ -101,7 +101,7 @@ public class NSAPI : MonoBehaviour
 			// Counts launches; the rate-us prompt waits for a few.
 			PlayerPrefs.SetInt ("alive_count", PlayerPrefs.GetInt ("alive_count", 0) + 1);
 			PlayerPrefs.Save ();
-		} else if (instance != this) {
+		} else {
 			Destroy (gameObject);
 			return;
 		}
