@@ -147,6 +147,8 @@ public class JobTests
 
 		// From level 3 bars move 2 faster; from level 4 a reused bar's obstacles are switched on.
 		BarMove bar = game.normalBars.GetComponentsInChildren<BarMove> (true) [0];
+		// Reused: it may have been spawned during level 3.
+		bar.gameObject.SetActive (false);
 		bar.obstacles [0].SetActive (false);
 		bar.gameObject.SetActive (true);
 		float x = bar.transform.localPosition.x;
