@@ -82,26 +82,24 @@ public class GameController : Singleton<GameController>
 		else if(hardLevel >= 2)
 			barArray = normalBarsList;
 
-		int idBGHardTemp = 0;
-
 		//generate random bar that isn't currently active
-		idBGHardTemp = Random.Range (0, barArray.Length);
+		int barIndex = Random.Range (0, barArray.Length);
 
 		// If the pick is busy, try one neighbour; if that is busy too, or a pool of one has none,
 		// nothing spawns this time.
-		if (barArray [idBGHardTemp].gameObject.activeInHierarchy) {
-			if (idBGHardTemp + 1 == barArray.Length) {
-				if (idBGHardTemp == 0 || barArray [idBGHardTemp - 1].gameObject.activeInHierarchy)
+		if (barArray [barIndex].gameObject.activeInHierarchy) {
+			if (barIndex + 1 == barArray.Length) {
+				if (barIndex == 0 || barArray [barIndex - 1].gameObject.activeInHierarchy)
 					return;
-				barArray [idBGHardTemp - 1].gameObject.SetActive (true);
+				barArray [barIndex - 1].gameObject.SetActive (true);
 
 			} else {
-				if (barArray [idBGHardTemp + 1].gameObject.activeInHierarchy)
+				if (barArray [barIndex + 1].gameObject.activeInHierarchy)
 					return;
-				barArray [idBGHardTemp + 1].gameObject.SetActive (true);
+				barArray [barIndex + 1].gameObject.SetActive (true);
 			}
 		} else {
-			barArray [idBGHardTemp].gameObject.SetActive (true);
+			barArray [barIndex].gameObject.SetActive (true);
 		}
 	}
 }
