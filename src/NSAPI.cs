@@ -122,9 +122,8 @@ public class NSAPI : MonoBehaviour
 	//admob
 	public void loadBannerAd (NSAPI_AdSize size, NSAPI_AdPosition pos)
 	{
-		string adUnitId;
 		// The Android unit id is used on every platform; the iOS fields are not read here.
-		adUnitId = admob_android_banner_adunit_id;
+		string adUnitId = admob_android_banner_adunit_id;
 		AdSize adSize;
 		switch (size) {
 		case NSAPI_AdSize.banner:
@@ -240,8 +239,7 @@ public class NSAPI : MonoBehaviour
 
 	public void loadInterstitialAd ()
 	{
-		string adUnitId;
-		adUnitId = admob_android_interstitial_adunit_id;
+		string adUnitId = admob_android_interstitial_adunit_id;
 		// A new interstitial object is created per load; the one loaded before is destroyed first.
 		if (interstitial != null) {
 			interstitial.Destroy ();
@@ -338,8 +336,7 @@ public class NSAPI : MonoBehaviour
 
 	public void loadRewardedVideoAd ()
 	{
-		string adUnitId;
-		adUnitId = admob_android_rewarded_video_adunit_id;
+		string adUnitId = admob_android_rewarded_video_adunit_id;
 		// The rewarded video is a shared singleton, so handlers are attached once only; attaching
 		// them on each reload would fire every handler several times.
 		rewardedVideo = RewardBasedVideoAd.Instance;
